@@ -4,12 +4,12 @@ public class NativeRectangle
 
     public unsafe NativeRectangle(int left, int top, int right, int bottom)
     {
-        int memory = Module.@new(560u);
+        void* memory = Module.@new(560u);
         bool constructed = false;
         ScrollContext* created;
         try
         {
-            if (memory != 0)
+            if (memory != null)
             {
                 created = Module.InitializeScrollContext(memory, left, top, right, bottom);
             }

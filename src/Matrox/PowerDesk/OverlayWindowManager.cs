@@ -14,14 +14,14 @@ namespace Matrox.PowerDesk
             // for the object's lifetime; it is freed only if construction throws.
             IntPtr memIntPtr = Marshal.AllocCoTaskMem(overlayWindowSize);
             bool constructed = false;
-            OverlayWindow* overlayWindow;
+            ScrollContext* overlayWindow;
 
             try
             {
                 if (memIntPtr != IntPtr.Zero)
                 {
                     //create an overlay window 
-                    overlayWindow = OverlayWindow.CreateInstance(memIntPtr, left, top, right, bottom);
+                    overlayWindow = Module.InitializeScrollContext((void*)memIntPtr, left, top, right, bottom);
                 }
                 else
                 {
@@ -48,15 +48,15 @@ namespace Matrox.PowerDesk
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool IsVisible()
 		{
-			return OverlayWindow.IsVisible( m_poOverlayWnd);
+			return Module.HasHandle( m_poOverlayWnd);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Show([MarshalAs(UnmanagedType.U1)] bool visible)
 		{
-            return OverlayWindow.Show(m_poOverlayWnd, visible);
+            return Module.RequestClose(m_poOverlayWnd, visible);
 		}
 
-		private unsafe OverlayWindow* m_poOverlayWnd;              // the overlay window object
+		private unsafe ScrollContext* m_poOverlayWnd;              // the overlay window object
 	}
 }
