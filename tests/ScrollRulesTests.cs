@@ -41,7 +41,7 @@ public unsafe class ScrollRulesTests
         Assert.Equal((320, 240), (At(pastRight, 504), At(pastRight, 508)));
         Assert.Equal((monitorRight - At(pastRight, 544), monitorBottom - At(pastRight, 548)), (At(pastRight, 520), At(pastRight, 524)));
 
-                ScrollContext* pastLeft = New(originX - 200, originY - 100, originX + 440, originY + 380);
+        ScrollContext* pastLeft = New(originX - 200, originY - 100, originX + 440, originY + 380);
         Assert.True(Module.FinishClose(pastLeft));
         Assert.Equal((200, 100), (At(pastLeft, 496), At(pastLeft, 500)));
         Assert.Equal((0, 0), (At(pastLeft, 512), At(pastLeft, 516)));
