@@ -23,6 +23,9 @@ static struct { char name[256]; WindowProc proc; } classes[MaxClasses];
 static int classCount;
 static struct { int used, shown, x, y, width, height; WindowProc proc; intptr_t userData; } windows[MaxWindows + 1];
 
+/* MAKELPARAM: low word and high word, packed without signed overflow. */
+static int pack(int low, int high) { return (int)((unsigned)(high & 0xFFFF) << 16 | (unsigned)(low & 0xFFFF)); }
+
 static int slot(void *window) {
     uintptr_t handle = (uintptr_t)window;
     return handle >= 1 && handle <= MaxWindows && windows[handle].used ? (int)handle : 0;
@@ -86,8 +89,8 @@ int ShowWindow(void *window, int command) {
     int wasShown = windows[handle].shown;
     windows[handle].shown = command != 0;
     if (!wasShown && command != 0) {
-        SendMessageA(window, 5, 0, (windows[handle].height & 0xFFFF) << 16 | (windows[handle].width & 0xFFFF));
-        SendMessageA(window, 3, 0, (windows[handle].y & 0xFFFF) << 16 | (windows[handle].x & 0xFFFF));
+        SendMessageA(window, 5, 0, pack(windows[handle].width, windows[handle].height));
+        SendMessageA(window, 3, 0, pack(windows[handle].x, windows[handle].y));
     }
     return wasShown;
 }
@@ -119,15 +122,15 @@ int GetClientRect(void *window, Rect *rect) {
     return 1;
 }
 
-/* A null window is the screen. */
-int MapWindowPoints(void *from, void *to, int *points, unsigned count) {
-    int dx = (slot(from) ? windows[slot(from)].x : 0) - (slot(to) ? windows[slot(to)].x : 0);
-    int dy = (slot(from) ? windows[slot(from)].y : 0) - (slot(to) ? windows[slot(to)].y : 0);
+/* A null window is the screen: slot 0, never used, stays at 0, 0. */
+int MapWindowPoints(void *fromWindow, void *toWindow, int *points, unsigned count) {
+    int from = slot(fromWindow), to = slot(toWindow);
+    int dx = windows[from].x - windows[to].x, dy = windows[from].y - windows[to].y;
     for (unsigned i = 0; i < count; i++) {
         points[2 * i] += dx;
         points[2 * i + 1] += dy;
     }
-    return (dy & 0xFFFF) << 16 | (dx & 0xFFFF);
+    return pack(dx, dy);
 }
 
 int OffsetRect(Rect *rect, int dx, int dy) {
