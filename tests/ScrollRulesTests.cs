@@ -72,5 +72,10 @@ public unsafe class ScrollRulesTests
         Module.ApplyScrollLimits(stretched);
         int right = Module.GetSystemMetrics(32) * 2 + 1501 * 640 / 1000;
         Assert.Equal((right, right * 1000 / 640), (At(stretched, 520), At(stretched, 488)));
+
+        (At(stretched, 520), At(stretched, 488), At(stretched, 220)) = (640, 3000, 1200);
+        Module.ApplyScrollLimits(stretched);
+        right = Module.GetSystemMetrics(32) * 2 + 2199 * 640 / 1000;
+        Assert.Equal((right, right * 1000 / 640), (At(stretched, 520), At(stretched, 488)));
     }
 }
