@@ -501,7 +501,7 @@ internal partial class Module {
 		{
 			uint maxScale = *(uint*)((nint)context + 220);
 			if (maxScale != 0U && (uint)*(int*)((nint)context + 488) > maxScale)
-				*(int*)((nint)context + 520) = GetSystemMetrics(32) * 2 + (int)((uint)((*(int*)((nint)context + 220) + 999) * *(int*)((nint)context + 480)) / 1000U) + *(int*)((nint)context + 512);
+				*(int*)((nint)context + 520) = GetSystemMetrics(32) * 2 + (int)((uint)(*(int*)((nint)context + 220) * *(int*)((nint)context + 480) + 999) / 1000U) + *(int*)((nint)context + 512);
 		}
 		int right = *(int*)((nint)context + 520);
 		int left = *(int*)((nint)context + 512);

@@ -75,7 +75,7 @@ public unsafe class ScrollRulesTests
 
         (At(stretched, 520), At(stretched, 488), At(stretched, 220)) = (640, 3000, 1200);
         Module.ApplyScrollLimits(stretched);
-        right = Module.GetSystemMetrics(32) * 2 + 2199 * 640 / 1000;
+        right = Module.GetSystemMetrics(32) * 2 + (1200 * 640 + 999) / 1000;
         Assert.Equal((right, right * 1000 / 640), (At(stretched, 520), At(stretched, 488)));
     }
 }
