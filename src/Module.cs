@@ -1,10 +1,6 @@
-using System;
-using System.Reflection;
-using System.Runtime;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
-using Microsoft.VisualC;
 
 internal partial class Module {
 	// --- Externs ---
