@@ -86,7 +86,7 @@ internal partial class Module {
 	/// was made.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	public static unsafe bool FinishClose(ScrollContext* context)
+	public static unsafe bool OpenWindow(ScrollContext* context)
 	{
 		fixed (byte* className = "OverlayWindow"u8)
 		{

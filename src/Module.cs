@@ -373,14 +373,14 @@ internal partial class Module {
 	}
 
 	/// <summary>
-	/// The non-immediate path sends WM_CLOSE (16) to the window if one exists and returns true. The
-	/// immediate path finishes the close only when no window handle remains; otherwise it returns
-	/// true and does nothing.
+	/// Hiding sends WM_CLOSE (16) to the window if one exists and returns true. Showing opens the
+	/// window when there is none and returns whether one was made; otherwise it returns true and
+	/// does nothing.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	public static unsafe bool RequestClose(ScrollContext* context, [MarshalAs(UnmanagedType.U1)] bool immediate)
+	public static unsafe bool Show(ScrollContext* context, [MarshalAs(UnmanagedType.U1)] bool visible)
 	{
-		if (!immediate)
+		if (!visible)
 		{
 			uint handle = *(uint*)((nint)context);
 			if (handle != 0U)
@@ -388,7 +388,7 @@ internal partial class Module {
 			return true;
 		}
 		if ((WindowHandle*)*(uint*)((nint)context) == null)
-			return FinishClose(context);
+			return OpenWindow(context);
 		return true;
 	}
 

@@ -42,6 +42,6 @@ public class NativeRectangle
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     public unsafe bool SetEnabled([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool enabled)
     {
-        return Module.RequestClose(context, enabled);
+        return Module.Show(context, enabled);
     }
 }

@@ -29,7 +29,7 @@ public unsafe class ScrollRulesTests
     public void OpeningTheWindowFitsTheViewToTheMonitor()
     {
         ScrollContext* inside = New(100, 100, 740, 580);
-        Assert.True(Module.FinishClose(inside));
+        Assert.True(Module.OpenWindow(inside));
         Assert.Equal((1000, 1000), (At(inside, 488), At(inside, 492)));
         Assert.Equal((0, 0, 640, 480), (At(inside, 496), At(inside, 500), At(inside, 504), At(inside, 508)));
         int originX = At(inside, 544), originY = At(inside, 548);
@@ -37,12 +37,12 @@ public unsafe class ScrollRulesTests
 
         int monitorRight = At(inside, 552), monitorBottom = At(inside, 556);
         ScrollContext* pastRight = New(monitorRight - 320, monitorBottom - 240, monitorRight + 320, monitorBottom + 240);
-        Assert.True(Module.FinishClose(pastRight));
+        Assert.True(Module.OpenWindow(pastRight));
         Assert.Equal((320, 240), (At(pastRight, 504), At(pastRight, 508)));
         Assert.Equal((monitorRight - At(pastRight, 544), monitorBottom - At(pastRight, 548)), (At(pastRight, 520), At(pastRight, 524)));
 
         ScrollContext* pastLeft = New(originX - 200, originY - 100, originX + 440, originY + 380);
-        Assert.True(Module.FinishClose(pastLeft));
+        Assert.True(Module.OpenWindow(pastLeft));
         Assert.Equal((200, 100), (At(pastLeft, 496), At(pastLeft, 500)));
         Assert.Equal((0, 0), (At(pastLeft, 512), At(pastLeft, 516)));
 

@@ -54,7 +54,7 @@ namespace Matrox.PowerDesk
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool Show([MarshalAs(UnmanagedType.U1)] bool visible)
 		{
-            return Module.RequestClose(m_poOverlayWnd, visible);
+            return Module.Show(m_poOverlayWnd, visible);
 		}
 
 		private unsafe ScrollContext* m_poOverlayWnd;              // the overlay window object
