@@ -35,14 +35,14 @@ internal partial class Module {
 		if (capacity < length)
 		{
 			void* buffer = @new(length + 1U);
-			memmove(buffer, (void*)text, length);
+			memmove(buffer, text, length);
 			if (16U <= capacity)
 				delete(*(void**)((nint)str + 4));
 			*(void**)((nint)str + 4) = buffer;
 			*(uint*)((nint)str + 24) = length;
 		}
 		else
-			memmove((void*)GetCString(str), (void*)text, length);
+			memmove(GetCString(str), text, length);
 		*(int*)((nint)str + 20) = (int)length;
 		*(GetCString(str) + length) = 0;
 	}

@@ -197,10 +197,9 @@ internal partial class Module {
 	/// </summary>
 	public static unsafe void ClearStringField(StringField* field)
 	{
-		StringField* capacity = (StringField*)((nint)field + 24);
-		if (16U <= *(uint*)((nint)capacity))
+		if (16U <= *(uint*)((nint)field + 24))
 			delete(*(void**)((nint)field + 4));
-		*(int*)((nint)capacity) = 15;
+		*(int*)((nint)field + 24) = 15;
 		*(int*)((nint)field + 20) = 0;
 		*(sbyte*)((nint)field + 4) = 0;
 	}
@@ -225,10 +224,9 @@ internal partial class Module {
 	[SpecialName]
 	public static unsafe StringBuffer* AssignFromCString(StringBuffer* str, sbyte* text)
 	{
-		StringBuffer* target = str;
-		*(int*)((nint)target + 24) = 15;
-		*(int*)((nint)target + 20) = 0;
-		*(sbyte*)((nint)target + 4) = 0;
+		*(int*)((nint)str + 24) = 15;
+		*(int*)((nint)str + 20) = 0;
+		*(sbyte*)((nint)str + 4) = 0;
 		uint length = strlen(text);
 		AssignChars(str, text, length);
 		return str;
@@ -240,12 +238,11 @@ internal partial class Module {
 	/// </summary>
 	public static unsafe void ResetString(StringBuffer* str)
 	{
-		StringBuffer* target = str;
-		if (16U <= *(uint*)((nint)target + 24))
+		if (16U <= *(uint*)((nint)str + 24))
 			delete(*(void**)((nint)str + 4));
-		*(int*)((nint)target + 24) = 15;
-		*(int*)((nint)target + 20) = 0;
-		*(sbyte*)((nint)target + 4) = 0;
+		*(int*)((nint)str + 24) = 15;
+		*(int*)((nint)str + 20) = 0;
+		*(sbyte*)((nint)str + 4) = 0;
 	}
 
 	public static unsafe void ReleaseHolder(StringWrapper* wrapper)
@@ -287,10 +284,9 @@ internal partial class Module {
 	public static unsafe void ClearEmbeddedString(EmbeddedString* owner)
 	{
 		EmbeddedString* inner = (EmbeddedString*)((nint)owner + 8);
-		EmbeddedString* capacity = (EmbeddedString*)((nint)inner + 24);
-		if (16U <= *(uint*)((nint)capacity))
+		if (16U <= *(uint*)((nint)inner + 24))
 			delete(*(void**)((nint)inner + 4));
-		*(int*)((nint)capacity) = 15;
+		*(int*)((nint)inner + 24) = 15;
 		*(int*)((nint)inner + 20) = 0;
 		*(sbyte*)((nint)inner + 4) = 0;
 	}
