@@ -33,8 +33,8 @@ namespace Matrox.PowerDesk
             }
             finally
             {
-                // Runs only when CreateInstance threw, so a partly built object never keeps its
-                // memory.
+                // Runs only when InitializeScrollContext threw, so a partly built object never
+                // keeps its memory.
                 if (!constructed && memIntPtr != IntPtr.Zero)
                 {
                     Marshal.FreeCoTaskMem(memIntPtr);
