@@ -360,12 +360,7 @@ internal partial class Module {
 	[return: MarshalAs(UnmanagedType.U1)]
 	public static unsafe bool HasHandle(ScrollContext* context)
 	{
-		int hasHandle;
-		if ((WindowHandle*)*(uint*)((nint)context) == null)
-			hasHandle = 0;
-		else
-			hasHandle = 1;
-		return hasHandle != 0;
+		return *(uint*)context != 0U;
 	}
 
 	/// <summary>
@@ -383,7 +378,7 @@ internal partial class Module {
 				SendMessageA((WindowHandle*)handle, 16U, 0U, 0);
 			return true;
 		}
-		if ((WindowHandle*)*(uint*)((nint)context) == null)
+		if (*(uint*)context == 0U)
 			return OpenWindow(context);
 		return true;
 	}
@@ -466,12 +461,12 @@ internal partial class Module {
 		// The client rectangle is taken to screen coordinates, then shifted to be relative to the
 		// origin at 544 and 548. That is the frame in which the limits at 552 and 556 are
 		// compared.
-		ScrollContext* bounds = (ScrollContext*)((nint)context + 512);
-		GetClientRect(window, (Rect*)bounds);
+		Rect* bounds = (Rect*)((nint)context + 512);
+		GetClientRect(window, bounds);
 		// A null target window maps to the screen. The count of 2 covers the rectangle's top-left
 		// and bottom-right corners.
 		MapWindowPoints(window, null, (Point*)bounds, 2U);
-		OffsetRect((Rect*)bounds, -(*(int*)((nint)context + 544)), -(*(int*)((nint)context + 548)));
+		OffsetRect(bounds, -(*(int*)((nint)context + 544)), -(*(int*)((nint)context + 548)));
 	}
 
 	/// <summary>
