@@ -301,7 +301,6 @@ internal partial class Module {
 		if ((uint)*(int*)((nint)str + 20) < offset)
 			ThrowOutOfRange((NativeHandle*)str);
 		int result;
-		uint difference;
 		uint compareLength;
 		uint available = (uint)*(int*)((nint)str + 20) - offset;
 		if (available < count)
@@ -317,23 +316,18 @@ internal partial class Module {
 				data = (nint)(*(void**)((nint)str + 4));
 			else
 				data = (nint)str + 4;
-			difference = (uint)memcmp((void*)(data + (int)offset), (void*)other, compareLength);
-			if (difference != 0U)
-				return (int)difference;
+			int difference = memcmp((void*)(data + (int)offset), other, compareLength);
+			if (difference != 0)
+				return difference;
 		}
 		// For example, "abcdef" at offset 2 with count 10 against "cd": count is cut to 4, the two
 		// bytes match, and 4 > 2 gives 1.
 		if (count < otherLength)
 			result = -1;
+		else if (count != otherLength)
+			result = 1;
 		else
-		{
-			int longer;
-			if (count != otherLength)
-				longer = 1;
-			else
-				longer = 0;
-			result = longer;
-		}
+			result = 0;
 		return result;
 	}
 
