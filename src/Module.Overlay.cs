@@ -102,7 +102,7 @@ internal partial class Module {
 				return false;
 			// -21 is GWLP_USERDATA, where the window procedure finds the context.
 			SetWindowLongPtrA(window, -21, (nint)context);
-			*(uint*)((nint)context) = (uint)window;
+			*(uint*)context = (uint)window;
 			ShowWindow(window, 5);
 			return true;
 		}
@@ -128,7 +128,7 @@ internal partial class Module {
 				DestroyWindowIfValid(context);
 				return 0;
 			case 2U:
-				*(uint*)((nint)context) = 0U;
+				*(uint*)context = 0U;
 				return 0;
 		}
 		return DefWindowProcA(window, message, (uint)wParam, (int)lParam);
@@ -139,6 +139,6 @@ internal partial class Module {
 	/// </summary>
 	public static unsafe void RecalculateLayout(ScrollContext* context)
 	{
-		UpdateScrollMetrics(context, (WindowHandle*)*(uint*)((nint)context), 0U);
+		UpdateScrollMetrics(context, (WindowHandle*)*(uint*)context, 0U);
 	}
 }

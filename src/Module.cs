@@ -346,7 +346,7 @@ internal partial class Module {
 	{
 		// The window handle is held as a 32-bit value at offset 0 of the context, and zero means
 		// there is no window.
-		uint handle = *(uint*)((nint)context);
+		uint handle = *(uint*)context;
 		if (handle != 0U)
 			DestroyWindow((WindowHandle*)handle);
 	}
@@ -367,7 +367,7 @@ internal partial class Module {
 	{
 		if (!visible)
 		{
-			uint handle = *(uint*)((nint)context);
+			uint handle = *(uint*)context;
 			if (handle != 0U)
 				SendMessageA((WindowHandle*)handle, 16U, 0U, 0);
 			return true;
