@@ -1,5 +1,5 @@
 // Native types that Module reaches through pointers. Their fields are read and written at byte
-// offsets, so all but the two that new code fills on the stack stay empty.
+// offsets, so all but the two that Module fills on the stack stay empty.
 
 internal struct InstanceHandle { }
 internal struct NativeHandle { }
