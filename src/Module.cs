@@ -372,7 +372,7 @@ internal partial class Module {
 				SendMessageA((WindowHandle*)handle, 16U, 0U, 0);
 			return true;
 		}
-		if (*(uint*)context == 0U)
+		if (!HasHandle(context))
 			return OpenWindow(context);
 		return true;
 	}
